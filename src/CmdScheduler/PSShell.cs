@@ -1,0 +1,6 @@
+namespace Kingdee.BOS.CmdScheduler
+{
+    public class PSShell
+    {
+    }
+}

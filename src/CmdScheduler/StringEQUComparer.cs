@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+
+namespace Kingdee.BOS.CmdScheduler
+{
+    public class StringEQUComparer : EqualityComparer<string>
+    {
+        StringComparison StrCper = StringComparison.CurrentCultureIgnoreCase;
+        public StringEQUComparer() { }
+        public StringEQUComparer(StringComparison strCper) { StrCper = strCper; }
+        public override bool Equals(Object obj)
+        {
+            return Equals(this.ToString(), obj.ToString());
+        }
+
+        public override bool Equals(string x, string y)
+        {
+            return x.ToString().Equals(y.ToString(), this.StrCper);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public override int GetHashCode(string obj)
+        {
+            return GetStringComparer().GetHashCode(obj);
+        }
+
+        private StringComparer GetStringComparer()
+        {
+            switch (this.StrCper)
+            {
+                case StringComparison.CurrentCulture: return StringComparer.CurrentCulture;
+                case StringComparison.InvariantCulture: return StringComparer.InvariantCulture;
+                case StringComparison.InvariantCultureIgnoreCase: return StringComparer.InvariantCultureIgnoreCase;
+                case StringComparison.Ordinal: return StringComparer.Ordinal;
+                case StringComparison.OrdinalIgnoreCase: return StringComparer.OrdinalIgnoreCase;
+                default: return StringComparer.CurrentCultureIgnoreCase;
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Diagnostics.Contracts;
+
+namespace Kingdee.BOS.CmdScheduler
+{
+    /// <summary>
+    /// 无具体验证行动的验证
+    /// </summary>
+    class ResultAssertionNull : IResultAssertion
+    {
+        public bool Assert(ProcessOuput ouput)
+        {
+            Contract.Requires<NullReferenceException>(ouput != null);
+            return true;
+        }
+
+        public override string ToString()
+        {
+            string str = "ResultAssertionNull";
+            Contract.Ensures(str != null);
+            return str;
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Kingdee.Utility.CmdScheduler
+{
+    public class PositiveValue
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Diagnostics.Contracts;
+
+namespace Kingdee.BOS.CmdScheduler
+{
+    [Serializable]
+    public class EnvConfig
+    {
+        public EnvConfig()
+        {
+        }
+
+        string key;
+
+        public string Key
+        {
+            get { return key; }
+            set { key = value; }
+        }
+        string value;
+
+        public string Value
+        {
+            get { return this.value; }
+            set { this.value = value; }
+        }
+
+        [Pure]
+        public override string ToString()
+        {
+            Contract.Ensures(Contract.Result<string>() != null);
+            var re = string.Format("<add key=\"{0}\" value =\"{1}\"/>", this.Key, this.Value);
+
+            return re;
+        }
+
+    }
+}
