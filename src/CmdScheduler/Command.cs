@@ -158,7 +158,7 @@ namespace Kingdee.BOS.CmdScheduler
                 p.StartInfo = psi;
 
 
-                this.CommandRuntime.Start(p);
+                CommandRuntime.Start(p);
                 if (this.WithOutput)
                 {
                     if (this.FileName.IndexOf("powershell", StringComparison.InvariantCultureIgnoreCase) > -1)
@@ -222,13 +222,10 @@ namespace Kingdee.BOS.CmdScheduler
         {
             Collection<PSObject> print = null;
 
-            var config = RunspaceConfiguration.Create();
 
             using (var runspace = RunspaceFactory.CreateRunspace())
             {
                 runspace.Open();
-                RunspaceInvoke scriptInvoker = new RunspaceInvoke(runspace);
-                scriptInvoker.Invoke("Set-ExecutionPolicy Unrestricted");
                 using (Pipeline pipeline = runspace.CreatePipeline())
                 {
                     pipeline.Commands.AddScript(script);

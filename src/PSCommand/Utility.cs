@@ -176,7 +176,7 @@ namespace Kingdee.BOS.CmdScheduler
         {
             if (!File.Exists(file))
             {
-                file = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                file = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
             }
             configItems = GetElements<EnvConfig>(file, "appSettings", "add",
                node => new EnvConfig
