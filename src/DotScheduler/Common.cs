@@ -18,6 +18,7 @@ namespace Kingdee.BOS.CmdScheduler
                 end = end.Replace("\r\n", "\n");
             }
             int startIndex = source.IndexOf(start);
+            if (startIndex == -1) return "";
             int endIndex = source.IndexOf(end, startIndex + start.Length);
             if (endIndex < startIndex + start.Length)
             {

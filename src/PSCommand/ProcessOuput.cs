@@ -22,7 +22,7 @@ namespace Kingdee.BOS.CmdScheduler
 		/// </summary>
 		public int ProcessExitCode { get; set; }
 
-		public Collection<PSObject> PSOutput = null;
+		public Collection<PSObject> PSOutput = new Collection<PSObject>();
 		public StringBuilder TextOutput = new StringBuilder();
 	}
 }

@@ -179,6 +179,7 @@ namespace Kingdee.BOS.CmdScheduler
                 }
             }
             loger.Write(LogEntryReason.Info, "完成任务流程" + TaskFlowName);
+            isbusy = false;
         }
 
 

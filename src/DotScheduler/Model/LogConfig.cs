@@ -44,7 +44,7 @@ namespace Kingdee.BOS.CmdScheduler
             string logpath = taskId + logfileExt;
             string reportfile = taskId + reportfileExt;
             Log loger = new Log(new FileLogWriter(
-                Path.Combine(LogDirectory, logpath), true));
+                Path.Combine(LogDirectory, logpath), true) { LogReason = this.LogReason });
             loger.AddLogWriter(new ConsoleWriter { LogReason = this.ConsoleReason });
 
             //增加报告日志
