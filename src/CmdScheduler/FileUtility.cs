@@ -259,8 +259,8 @@ namespace Kingdee.BOS.CmdScheduler
             }
 
             //delete the files in this specific directory. note: chose not to force here (ios).
-            DeleteFileSafe(String.Concat(folder, @"\*.*"), bForce);
-            DeleteFileSafe(String.Concat(folder, @"\*"), bForce);
+            DeleteFileSafe(Path.Combine(folder, "*.*"), bForce);
+            DeleteFileSafe(Path.Combine(folder, "*"), bForce);
 
             for (int i = 0; i < 10; i++)
             {

@@ -126,7 +126,7 @@ namespace Kingdee.BOS.CmdScheduler
 			}
 			set
 			{
-				RunAtServers = new List<string>(value.Split(new char[] { ';' }));
+				RunAtServers = new List<string>(value.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
 			}
 		}
 

@@ -32,7 +32,7 @@ namespace Kingdee.BOS.CmdScheduler
             }
             set
             {
-                RunAtServers = new List<string>(value.Split(';'));
+                RunAtServers = new List<string>(value.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
     }
