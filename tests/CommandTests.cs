@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using Kingdee.BOS.CmdScheduler;
 using Xunit;
 
@@ -32,15 +34,46 @@ namespace Kingdee.BOS.CmdScheduler.Tests
         }
 
         [Fact]
-        public void CommandPastItsTimeoutFails()
+        public void CommandPastItsTimeoutIsKilledAndFails()
         {
+            var marker = Path.Combine(Helpers.TempDir(), "late");
             var config = Helpers.Config("sh", "script");
             config.Timeout = 1;
-            var ctx = new CmdContext().AddOrUpdate("script", "exec >&- 2>&-; sleep 3");
+            var ctx = new CmdContext().AddOrUpdate("script", "sleep 2; touch " + marker);
+
+            var cmd = Helpers.Run(config, ctx, out var result);
+            Thread.Sleep(2500);
+
+            Assert.False(result);
+            Assert.IsType<TimeoutException>(Assert.Single(cmd.UnhandledExceptions));
+            Assert.False(File.Exists(marker));
+        }
+
+        [Fact]
+        public void MuchErrorOutputDoesNotBlockTheCommand()
+        {
+            var config = Helpers.Config("sh", "script", "text:done");
+            config.Timeout = 20;
+            var ctx = new CmdContext().AddOrUpdate("script", "yes err | head -n 100000 >&2; echo done");
 
             Helpers.Run(config, ctx, out var result);
 
-            Assert.False(result);
+            Assert.True(result);
+        }
+
+        [Fact]
+        public void ErrorOfACommandThatContinuesIsStillRecorded()
+        {
+            var cmd = new Throwing();
+
+            Assert.True(cmd.Execute(new CmdContext()));
+            Assert.IsType<InvalidOperationException>(Assert.Single(cmd.UnhandledExceptions));
+        }
+
+        class Throwing : BaseCommand
+        {
+            public Throwing() { ContinuedWhenError = true; }
+            protected override bool ExecuteInternal(CmdContext ctx) { throw new InvalidOperationException("boom"); }
         }
 
         [Fact]
@@ -88,13 +121,13 @@ namespace Kingdee.BOS.CmdScheduler.Tests
                 .Extract("name", "text:\nendwith:\n=\n")
                 .Extract("build", "regex:\\d{4}")
                 .Extract("missing", "text:\nstartwith:\nnot there\nendwith:\n;\n");
-            var ctx = new CmdContext().AddOrUpdate("script", "echo 'version=1.5; build 2024'");
+            var ctx = new CmdContext().AddOrUpdate("script", "echo 'id=7; version=1.5; build 2024'");
 
             Helpers.Run(config, ctx, out var result);
 
             Assert.True(result);
             Assert.Equal("1.5", ctx["version"]);
-            Assert.Equal("version", ctx["name"]);
+            Assert.Equal("id", ctx["name"]);
             Assert.Equal("2024", ctx["build"]);
             Assert.Null(ctx["missing"]);
         }

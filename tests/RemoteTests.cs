@@ -25,7 +25,7 @@ namespace Kingdee.BOS.CmdScheduler.Tests
             var logText = File.ReadAllText(Path.Combine(dir, "remote.log"));
             Assert.DoesNotContain("secret-pw", logText);
             foreach (var server in new[] { "srv1", "srv2", "srv3" })
-                Assert.Contains("winrs -r:" + server + " -u:admin -p:*************", logText);
+                Assert.Contains("winrs -r:" + server + " -u:\"admin\" -p:\"*************\"", logText);
         }
 
         [Fact]

@@ -112,15 +112,32 @@ endwith:
         }
 
         [Fact]
-        public void CancelledCmdExcutedStopsTheFlow()
+        public void SkippedCommandDoesNotRunAndCancelledCmdExcutedStopsTheFlow()
         {
             var ran = new List<string>();
-            var flow = Build(ran, Step("a", "true"), Step("b", "true"));
-            flow.CmdExcuted += (s, e) => e.Cancelled = true;
+            var done = new List<string>();
+            var flow = Build(ran, Step("a", "exit 1", "exitcode:0"), Step("b", "true"), Step("c", "true"));
+            flow.PreExcute += (s, e) => e.Skip = e.Command.CommandName == "a";
+            flow.CmdExcuted += (s, e) => { done.Add(e.Command.CommandName); e.Cancelled = true; };
 
             flow.Execute(new CmdContext());
 
-            Assert.Equal(new[] { "a" }, ran);
+            Assert.Equal(new[] { "a", "b" }, ran);
+            Assert.Equal(new[] { "b" }, done);
+        }
+
+        [Fact]
+        public void FlowCanRunAgainAfterAHandlerThrows()
+        {
+            var ran = new List<string>();
+            var flow = Build(ran, Step("a", "true"));
+            var fail = true;
+            flow.CmdExcuted += (s, e) => { if (fail) { fail = false; throw new InvalidOperationException(); } };
+
+            Assert.Throws<InvalidOperationException>(() => flow.Execute(new CmdContext()));
+            flow.Execute(new CmdContext());
+
+            Assert.Equal(new[] { "a", "a" }, ran);
         }
 
         [Fact]

@@ -79,9 +79,13 @@ namespace Kingdee.BOS.CmdScheduler.Tests
             File.WriteAllText(target, "old");
 
             FileUtility.MoveFileSafe(source, target, true);
+            var bare = "moved-" + System.Guid.NewGuid().ToString("N");
+            File.WriteAllText(bare, "old");
+            FileUtility.MoveFileSafe(target, bare, true);
 
-            Assert.Equal("new", File.ReadAllText(target));
+            Assert.Equal("new", File.ReadAllText(bare));
             Assert.False(File.Exists(source));
+            File.Delete(bare);
         }
     }
 }

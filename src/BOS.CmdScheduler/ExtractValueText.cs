@@ -56,7 +56,7 @@ namespace Kingdee.BOS.CmdScheduler
             if (!string.IsNullOrEmpty(StartString))
                 sPos = outputstring.IndexOf(StartString);
             if (!string.IsNullOrEmpty(EndString))
-                endPos = outputstring.IndexOf(EndString);
+                endPos = outputstring.IndexOf(EndString, sPos >= 0 ? sPos + StartString.Length : 0);
             if (sPos == -2 && endPos == -2)   //直接返回内容
             {
                 extractText = outputstring;

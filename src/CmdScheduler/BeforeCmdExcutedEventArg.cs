@@ -9,5 +9,9 @@ namespace Kingdee.BOS.CmdScheduler
             this.Command = command;
         }
         public BaseCommand Command { get; private set; }
+        /// <summary>
+        /// 为true时跳过该命令执行
+        /// </summary>
+        public Boolean Skip { get; set; }
     }
 }

@@ -169,20 +169,18 @@ namespace Kingdee.BOS.CmdScheduler
                         }
                     }
 
-                    using (StreamReader sr = p.StandardOutput)
+                    // 输出异步读取，超时才能生效；错误输出也要读走，否则写满管道后子进程会阻塞
+                    p.OutputDataReceived += (sender, e) =>
                     {
-                        var lineContent = "";
-                        while ((lineContent = sr.ReadLine()) != null)
-                        {
-                            Listeners.WriteMessage(lineContent);
-                            Output.AddLine(lineContent);
-                            WriteLog(lineContent, LogEntryReason.None);
-                            
-                            
-                        }
-
-
-                    }
+                        var lineContent = e.Data;
+                        if (lineContent == null) return;
+                        Listeners.WriteMessage(lineContent);
+                        Output.AddLine(lineContent);
+                        WriteLog(lineContent, LogEntryReason.None);
+                    };
+                    p.ErrorDataReceived += (sender, e) => { if (e.Data != null) WriteLog(e.Data, LogEntryReason.None); };
+                    p.BeginOutputReadLine();
+                    p.BeginErrorReadLine();
                 }
 
                 if (this.WaitForExit)
@@ -193,7 +191,12 @@ namespace Kingdee.BOS.CmdScheduler
                     }
                     else
                     {
-                        p.WaitForExit(Convert.ToInt32(this.TimeoutSpan.TotalMilliseconds));
+                        if (!p.WaitForExit(Convert.ToInt32(this.TimeoutSpan.TotalMilliseconds)))
+                        {
+                            p.Kill(true);
+                            throw new TimeoutException(String.Format("进程{0}执行超过{1}秒，已终止", p.Id, this.TimeoutSpan.TotalSeconds));
+                        }
+                        p.WaitForExit(); // 等待异步输出读完
                     }
                 }
 
@@ -250,7 +253,7 @@ namespace Kingdee.BOS.CmdScheduler
             return string.Format(this.FormattedArgument, content.ToArray());
         }
 
-        private string QuoteArgument(Object value)
+        protected string QuoteArgument(Object value)
         {
             var text = Convert.ToString(value);
             if (IsPowerShell)

@@ -64,7 +64,7 @@ namespace Kingdee.BOS.CmdScheduler
                 throw new ArgumentNullException("destFileName");
             }
 
-            if (File.Exists(destFileName))
+            if (overwrite && File.Exists(destFileName))
             {
                 File.SetAttributes(destFileName, FileAttributes.Normal); // force the destination to update
             }
@@ -137,7 +137,7 @@ namespace Kingdee.BOS.CmdScheduler
 
             try
             {
-                directoyName = Path.GetDirectoryName(fileName);
+                directoyName = Path.GetDirectoryName(Path.GetFullPath(fileName));
                 if (!Directory.Exists(directoyName))
                 {
                     return;
@@ -357,7 +357,7 @@ namespace Kingdee.BOS.CmdScheduler
                 throw new ArgumentNullException("destFileName");
             }
 
-            if (File.Exists(destFileName))
+            if (overwrite && File.Exists(destFileName))
             {
                 File.SetAttributes(destFileName, FileAttributes.Normal); // force the destination to update
             }

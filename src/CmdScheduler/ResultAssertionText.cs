@@ -20,7 +20,7 @@ namespace Kingdee.BOS.CmdScheduler
             if (output.TextOutput.Length == 0 && String.IsNullOrEmpty(this.IncludeContent)) return true;
 
             var textOutput = output.TextOutput.ToString();
-            return textOutput.Contains(this.IncludeContent);
+            return textOutput.Contains(this.IncludeContent ?? "");
 
         }
 

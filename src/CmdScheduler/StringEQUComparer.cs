@@ -10,17 +10,18 @@ namespace Kingdee.BOS.CmdScheduler
         public StringEQUComparer(StringComparison strCper) { StrCper = strCper; }
         public override bool Equals(Object obj)
         {
-            return Equals(this.ToString(), obj.ToString());
+            var other = obj as StringEQUComparer;
+            return other != null && other.StrCper == this.StrCper;
         }
 
         public override bool Equals(string x, string y)
         {
-            return x.ToString().Equals(y.ToString(), this.StrCper);
+            return String.Equals(x, y, this.StrCper);
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.StrCper.GetHashCode();
         }
 
         public override int GetHashCode(string obj)

@@ -59,13 +59,13 @@ namespace Kingdee.BOS.CmdScheduler
             }
             catch (Exception e)
             {
+                AddUnhandledEx(e);
+                WriteErrorLog("产生异常！", e);
                 if (ContinuedWhenError)
                 {
                     retval = true;
                     return true;
                 }
-                AddUnhandledEx(e);
-                WriteErrorLog("产生异常！", e);
             }
             finally
             {

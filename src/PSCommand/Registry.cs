@@ -17,7 +17,10 @@ namespace Kingdee.BOS.CmdScheduler
         {
             using (var hive = RegistryKey.OpenBaseKey(key, view))
             {
-                return hive.OpenSubKey(subkey) != null;
+                using (var skey = hive.OpenSubKey(subkey))
+                {
+                    return skey != null;
+                }
             }
         }
         /// <summary>
@@ -85,6 +88,7 @@ namespace Kingdee.BOS.CmdScheduler
                 if (skey == null) skey = hive.CreateSubKey(subkey);
                 skey.SetValue(KeyName.ToUpper(), Value);
                 skey.Flush();
+                skey.Dispose();
                 hive.Flush();
                 return ret;
             }

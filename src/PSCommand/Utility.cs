@@ -81,7 +81,7 @@ namespace Kingdee.BOS.CmdScheduler
             object result = null;
             try
             {
-                Runspace runspace = RunspaceFactory.CreateRunspace();
+                using Runspace runspace = RunspaceFactory.CreateRunspace();
                 Pipeline pipeline=runspace.CreatePipeline();
                 runspace.Open();
 

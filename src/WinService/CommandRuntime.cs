@@ -16,7 +16,10 @@ namespace Kingdee.BOS.CmdScheduler
         {
             if (sender == null) return;
             Process p = sender as Process;
-            runingProcesses.Remove(p);
+            lock (runingProcesses)
+            {
+                runingProcesses.Remove(p);
+            }
         }
         internal static void Start(Process p)
         {
@@ -29,9 +32,19 @@ namespace Kingdee.BOS.CmdScheduler
         }
         public static void Stop()
         {
-            foreach (Process p in runingProcesses)
+            lock (runingProcesses)
             {
-                p.Kill();
+                foreach (Process p in runingProcesses)
+                {
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // 进程已经退出
+                    }
+                }
             }
         }
     }

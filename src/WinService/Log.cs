@@ -12,7 +12,7 @@ namespace Kingdee.BOS.CmdScheduler
         protected ReaderWriterLock disposeLock;
         private Encoding logEncoding;
          static object logWriterLock=new object();
-        private int lockTimeout = 0;
+        private int lockTimeout = Timeout.Infinite;
         private AggregateLogWriter logWriters = new AggregateLogWriter();
         private Collection<LogEntry> logEntryQueue;
 

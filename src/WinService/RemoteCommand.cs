@@ -38,7 +38,7 @@ namespace Kingdee.BOS.CmdScheduler
             return new CommandName()
             {
                 FileName ="winrs",
-                Argument = string.Format("-r:{0} -u:{1} -p:{2} \"{3}\"",this.RunAt,this.UserName,pwd,sub)
+                Argument = string.Format("-r:{0} -u:{1} -p:{2} {3}",this.RunAt,QuoteArgument(this.UserName),QuoteArgument(pwd),QuoteArgument(sub))
             };
         }
 
@@ -64,7 +64,7 @@ namespace Kingdee.BOS.CmdScheduler
             else
                 pwd = this.Password;
             var ps = base.GetPSScript(ctx);
-            return string.Format("{0} {1} {2} {3} {4}", invokeremote_ps, RunAt,ps , this.UserName,  pwd);
+            return string.Format("& {0} {1} {2} {3} {4}", QuoteArgument(invokeremote_ps), QuoteArgument(RunAt), ps, QuoteArgument(this.UserName), QuoteArgument(pwd));
         }
 
     }

@@ -35,7 +35,7 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override string ToString()
         {
-            string result = "exitcode:" + string.Join(",", ExpectExitCode);
+            string result = "exitcode:" + string.Join(",", ExpectExitCode ?? new HashSet<int>());
             Contract.Ensures(result != null);
             return result;
         }

@@ -138,48 +138,56 @@ namespace Kingdee.BOS.CmdScheduler
             if (isbusy)
                 throw new ApplicationException("任务流程正在执行，不能在次启动");
             isbusy = true;
-            cancelling = false;
-            loger.Write(LogEntryReason.Info, "开始任务流程" + TaskFlowName);
-            var it = Commands.First;
-            int finishedNo = 0;
-            if (Commands.Count > 0)
-                ReportProgress(Commands.Count, finishedNo, "开始执行任务流程");
-            for (; it != null && it.Value != null; it = it.Next)
+            try
             {
-                if (cancelling)
+                cancelling = false;
+                loger.Write(LogEntryReason.Info, "开始任务流程" + TaskFlowName);
+                var it = Commands.First;
+                int finishedNo = 0;
+                if (Commands.Count > 0)
+                    ReportProgress(Commands.Count, finishedNo, "开始执行任务流程");
+                for (; it != null && it.Value != null; it = it.Next)
                 {
-                    loger.Write(LogEntryReason.Info, "命令执行流程被终止");
-                    break;
+                    if (cancelling)
+                    {
+                        loger.Write(LogEntryReason.Info, "命令执行流程被终止");
+                        break;
+                    }
+
+                    it.Value.Loger = loger;
+
+                    if (PreExcute != null)
+                    {
+                        BeforeCmdExcutedEventArg arg = new BeforeCmdExcutedEventArg(it.Value);
+                        PreExcute(this, arg);
+                        if (arg.Skip)
+                            continue;
+                    }
+
+                    if (!it.Value.Execute(ctx))
+                    {
+                        loger.Write(LogEntryReason.Info, "命令执行结果判定失败，流程终止");
+                        break;
+                    }
+
+                    finishedNo += 1;
+                    string message = string.Format("命令{0}执行完成", it.Value.CommandName);
+                    ReportProgress(Commands.Count, finishedNo, message);
+
+                    if (CmdExcuted != null)
+                    {
+                        AfterCmdExcutedEventArg arg = new AfterCmdExcutedEventArg(it.Value);
+                        CmdExcuted(this, arg);
+                        if (arg.Cancelled)
+                            this.cancelling = true;
+                    }
                 }
-
-                it.Value.Loger = loger;
-
-                if (PreExcute != null)
-                {
-                    BeforeCmdExcutedEventArg arg = new BeforeCmdExcutedEventArg(it.Value);
-                    PreExcute(this, arg);
-                }
-
-                if (!it.Value.Execute(ctx))
-                {
-                    loger.Write(LogEntryReason.Info, "命令执行结果判定失败，流程终止");
-                    break;
-                }
-
-                finishedNo += 1;
-                string message = string.Format("命令{0}执行完成", it.Value.CommandName);
-                ReportProgress(Commands.Count, finishedNo, message);
-
-                if (CmdExcuted != null)
-                {
-                    AfterCmdExcutedEventArg arg = new AfterCmdExcutedEventArg(it.Value);
-                    CmdExcuted(this, arg);
-                    if (arg.Cancelled)
-                        this.cancelling = true;
-                }
+                loger.Write(LogEntryReason.Info, "完成任务流程" + TaskFlowName);
             }
-            loger.Write(LogEntryReason.Info, "完成任务流程" + TaskFlowName);
-            isbusy = false;
+            finally
+            {
+                isbusy = false;
+            }
         }
 
 
@@ -191,6 +199,7 @@ namespace Kingdee.BOS.CmdScheduler
         /// <returns>taskflow execution</returns>
         public Task StartExcecute<T>(CmdContext ctx, Func<CmdContext, T> resultExtract, Action<AsyncResult<T>> callback)
         {
+            cts = new CancellationTokenSource();
             var task = Task.Factory.StartNew(() => { return Execute<T>(ctx, resultExtract); }, cts.Token);
             task.ContinueWith((t) => { callback(new AsyncResult<T>(t)); }, TaskContinuationOptions.OnlyOnRanToCompletion); //successed
             task.ContinueWith((t) => { callback(new AsyncResult<T>(t)); }, TaskContinuationOptions.OnlyOnFaulted); //faulted
@@ -200,6 +209,7 @@ namespace Kingdee.BOS.CmdScheduler
 
         public Task StartExcecute<T>(CmdContext ctx, Action<AsyncResult> callback)
         {
+            cts = new CancellationTokenSource();
             var task = Task.Factory.StartNew(() => { Execute(ctx); }, cts.Token);
             task.ContinueWith((t) => { callback(new AsyncResult(t)); }, TaskContinuationOptions.OnlyOnRanToCompletion);
             task.ContinueWith((t) => { callback(new AsyncResult(t)); }, TaskContinuationOptions.OnlyOnFaulted);
@@ -213,6 +223,7 @@ namespace Kingdee.BOS.CmdScheduler
         public void Cancel()
         {
             cancelling = true;
+            cts.Cancel();
         }
     }
 }
