@@ -79,12 +79,14 @@ namespace Kingdee.BOS.CmdScheduler.Tests
             File.WriteAllText(target, "old");
 
             FileUtility.MoveFileSafe(source, target, true);
+
+            Assert.Equal("new", File.ReadAllText(target));
+            Assert.False(File.Exists(source));
+
             var bare = "moved-" + System.Guid.NewGuid().ToString("N");
             File.WriteAllText(bare, "old");
             FileUtility.MoveFileSafe(target, bare, true);
-
             Assert.Equal("new", File.ReadAllText(bare));
-            Assert.False(File.Exists(source));
             File.Delete(bare);
         }
     }
