@@ -84,8 +84,7 @@ namespace Kingdee.BOS.CmdScheduler
         public override string ToString()
         {
             Contract.Ensures(Contract.Result<string>() != null);
-            var re = string.Format("{0}=text: startwith:{1}；endwith:{2}", this.ContextKey, this.StartString, this.EndString);
-            return re;
+            return string.Format("{0}=text: startwith:{1}；endwith:{2}", this.ContextKey, this.StartString, this.EndString);
         }
     }
 }

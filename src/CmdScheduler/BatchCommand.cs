@@ -105,13 +105,7 @@ namespace Kingdee.BOS.CmdScheduler
 
         public void Add(Command item)
         {
-            var cnt = 0;
-            try
-            {
-                cnt = this.Count;
-            }
-            catch (Exception ex) { if (ex == null) throw; }
-
+            var cnt = this.Count;
             cmds.Add(item);
             Contract.Ensures(this.Count >= cnt);
         }
@@ -124,18 +118,16 @@ namespace Kingdee.BOS.CmdScheduler
 
         public bool Contains(Command item)
         {
-            bool r = cmds.Contains(item);
-            Contract.Ensures(!r || this.Count > 0);
-            return r;
+            Contract.Ensures(!Contract.Result<bool>() || this.Count > 0);
+            return cmds.Contains(item);
         }
 
         public int Count
         {
             get
             {
-                var cnt = cmds.Count;
                 Contract.Ensures(Contract.Result<int>() >= 0);
-                return cnt;
+                return cmds.Count;
             }
         }
 
@@ -146,9 +138,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public IEnumerator<Command> GetEnumerator()
         {
-            var en = cmds.GetEnumerator();
             Contract.Ensures(Contract.Result<IEnumerator<Command>>() != null);
-            return en;
+            return cmds.GetEnumerator();
         }
 
         #endregion

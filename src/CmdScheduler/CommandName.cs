@@ -9,9 +9,8 @@ namespace Kingdee.BOS.CmdScheduler
         public string Argument { get; set; }
         public override String ToString()
         {
-            var commandString = String.Format("{0} {1}", this.FileName, this.Argument);
             Contract.Ensures(Contract.Result<string>() != null);
-            return commandString;
+            return String.Format("{0} {1}", this.FileName, this.Argument);
         }
     }
 }

@@ -28,10 +28,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override String ToString()
         {
-            var strR = "text:" + this.IncludeContent;
             Contract.Ensures(Contract.Result<string>() != null);
-
-            return strR;
+            return "text:" + this.IncludeContent;
 
         }
         #endregion

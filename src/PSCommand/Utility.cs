@@ -35,7 +35,7 @@ namespace Kingdee.BOS.CmdScheduler
             };
             CmdContext ctx = new CmdContext();
             Command cmd = CommandFactory.Create(cfg) as Command;
-            bool r = cmd.Execute(ctx);
+            cmd.Execute(ctx);
             return cmd.Output.TextOutput.ToString();
         }
 

@@ -29,9 +29,7 @@ namespace Kingdee.BOS.CmdScheduler
         public override string ToString()
         {
             Contract.Ensures(Contract.Result<string>() != null);
-            var re = string.Format("<add key=\"{0}\" value =\"{1}\"/>", System.Security.SecurityElement.Escape(this.Key), System.Security.SecurityElement.Escape(this.Value));
-
-            return re;
+            return string.Format("<add key=\"{0}\" value =\"{1}\"/>", System.Security.SecurityElement.Escape(this.Key), System.Security.SecurityElement.Escape(this.Value));
         }
 
     }

@@ -22,15 +22,13 @@ namespace Kingdee.BOS.CmdScheduler
         public bool Assert(ProcessOuput ouput)
         {
             Contract.Requires<NullReferenceException>(ouput != null, "output != null");
-            var b = Regex.Match(ouput.TextOutput.ToString(), this.Pattern).Success;
-            return b;
+            return Regex.Match(ouput.TextOutput.ToString(), this.Pattern).Success;
         }
         [Pure]
         public override string ToString()
         {
             Contract.Ensures(Contract.Result<string>() != null);
-            var re = "regex:" + this.Pattern;
-            return re;
+            return "regex:" + this.Pattern;
         }
     }
 }

@@ -35,9 +35,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override string ToString()
         {
-            string result = "exitcode:" + string.Join(",", ExpectExitCode ?? new HashSet<int>());
-            Contract.Ensures(result != null);
-            return result;
+            Contract.Ensures(Contract.Result<string>() != null);
+            return "exitcode:" + string.Join(",", ExpectExitCode ?? new HashSet<int>());
         }
     }
 }

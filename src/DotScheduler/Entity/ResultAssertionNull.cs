@@ -16,9 +16,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override string ToString()
         {
-            string str = "ResultAssertionNull";
-            Contract.Ensures(str != null);
-            return str;
+            Contract.Ensures(Contract.Result<string>() != null);
+            return "ResultAssertionNull";
         }
 
     }

@@ -42,9 +42,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override string ToString()
         {
-            string repr = string.Format("{0}={1}:{2}", ContextKey, "regex", Pattern);
-            Contract.Ensures(repr != null);
-            return repr;
+            Contract.Ensures(Contract.Result<string>() != null);
+            return string.Format("{0}={1}:{2}", ContextKey, "regex", Pattern);
         }
     }
 }

@@ -23,9 +23,8 @@ namespace Kingdee.BOS.CmdScheduler
 
         public override string ToString()
         {
-            string expr = "#expression:" + expression;
-            Contract.Ensures(expr != null);
-            return expr;
+            Contract.Ensures(Contract.Result<string>() != null);
+            return "#expression:" + expression;
         }
 
         #endregion
