@@ -440,7 +440,7 @@ namespace Kingdee.BOS.CmdScheduler
             // /home/path => file:// and /home/path/file.exe => file:///home/path/file.exe
             //
             // See docs for Uri for more info.
-            char pathCharacter = Uri.UnescapeDataString(uri.Segments.GetValue(0) as string)[0];
+            char pathCharacter = Uri.UnescapeDataString(uri.Segments[0])[0];
             char slashChar = pathCharacter;
             if ((UriHostNameType.Basic != uri.HostNameType) && !uri.IsUnc)
             {
@@ -472,7 +472,7 @@ namespace Kingdee.BOS.CmdScheduler
             // includes the file name if a file-based url (file:/// as opposed to ftp:// or http://).
             for (int iLast = uri.Segments.Length - numberOfSegmentsToTrim - 1, i = 1; i <= iLast; ++i)
             {
-                folderUriString.Append(Uri.UnescapeDataString(uri.Segments.GetValue(i) as string));
+                folderUriString.Append(Uri.UnescapeDataString(uri.Segments[i]));
             }
 
             return new Uri(folderUriString.ToString().Replace(pathCharacter, slashChar).TrimEnd(new char[] { slashChar }));

@@ -114,7 +114,7 @@ namespace Kingdee.BOS.CmdScheduler
 		//     If yes, return true.
 		public bool IsWorseThan(LogEntryReason reason)
 		{
-			return (int)Reason >= (int)reason;
+			return Reason >= reason;
 		}
 
 		/// <summary>
@@ -174,7 +174,7 @@ namespace Kingdee.BOS.CmdScheduler
 
 				string stacktrace = null;
 				if (!string.IsNullOrEmpty(Exception.StackTrace))
-					stacktrace = Exception.StackTrace.ToString().Replace(Environment.NewLine, "\t");
+					stacktrace = Exception.StackTrace.Replace(Environment.NewLine, "\t");
 
 				if (!string.IsNullOrEmpty(stacktrace))
 				{

@@ -15,7 +15,7 @@ namespace Kingdee.BOS.CmdScheduler
                 || currentNo < 0
                  || currentNo > totalItems)
                 throw new ArgumentException();
-            var pg = (int)Convert.ToInt32((float)currentNo / (float)totalItems * 100.00f);
+            var pg = Convert.ToInt32((float)currentNo / totalItems * 100.00f);
             if (pg > 100) pg = 100;
             if (pg < 0) pg = 0;
             return pg;
