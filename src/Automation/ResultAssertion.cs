@@ -23,17 +23,17 @@ namespace Kingdee.BOS.CmdScheduler
                 }
                 if (exp.StartsWith(EXITCODEHEAD))
                 {
-                    var s = exp.Substring(EXITCODEHEAD.Length);
-                    if (string.IsNullOrEmpty(s))
+                    var codes = exp.Substring(EXITCODEHEAD.Length);
+                    if (string.IsNullOrEmpty(codes))
                         throw new ApplicationException("使用exitecode结果判定时，进程退出Id未设定");
-                    var codelist = exp.Substring(EXITCODEHEAD.Length).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    var codelist = codes.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     var codeset = new HashSet<int>();
                     foreach (var item in codelist)
                     {
-                        var vv = 0;
-                        if (int.TryParse(item, out vv))
+                        var code = 0;
+                        if (int.TryParse(item, out code))
                         {
-                            codeset.Add(vv);
+                            codeset.Add(code);
                         }
                     }
                     return new ProcessExitCodeAssertion(codeset);

@@ -121,7 +121,7 @@ namespace Kingdee.BOS.CmdScheduler
         public static void DeleteFileSafe(string fileName, bool force)
         {
             string[] files = null;
-            string directoyName = null;
+            string directoryName = null;
 
             if (String.IsNullOrEmpty(fileName))
             {
@@ -137,12 +137,12 @@ namespace Kingdee.BOS.CmdScheduler
 
             try
             {
-                directoyName = Path.GetDirectoryName(Path.GetFullPath(fileName));
-                if (!Directory.Exists(directoyName))
+                directoryName = Path.GetDirectoryName(Path.GetFullPath(fileName));
+                if (!Directory.Exists(directoryName))
                 {
                     return;
                 }
-                files = Directory.GetFiles(directoyName, Path.GetFileName(fileName));
+                files = Directory.GetFiles(directoryName, Path.GetFileName(fileName));
             }
             catch (DirectoryNotFoundException)
             {

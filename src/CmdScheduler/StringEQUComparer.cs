@@ -5,23 +5,23 @@ namespace Kingdee.BOS.CmdScheduler
 {
     public class StringEQUComparer : EqualityComparer<string>
     {
-        StringComparison StrCper = StringComparison.CurrentCultureIgnoreCase;
+        StringComparison comparison = StringComparison.CurrentCultureIgnoreCase;
         public StringEQUComparer() { }
-        public StringEQUComparer(StringComparison strCper) { StrCper = strCper; }
+        public StringEQUComparer(StringComparison comparison) { this.comparison = comparison; }
         public override bool Equals(Object obj)
         {
             var other = obj as StringEQUComparer;
-            return other != null && other.StrCper == this.StrCper;
+            return other != null && other.comparison == this.comparison;
         }
 
         public override bool Equals(string x, string y)
         {
-            return String.Equals(x, y, this.StrCper);
+            return String.Equals(x, y, this.comparison);
         }
 
         public override int GetHashCode()
         {
-            return this.StrCper.GetHashCode();
+            return this.comparison.GetHashCode();
         }
 
         public override int GetHashCode(string obj)
@@ -31,7 +31,7 @@ namespace Kingdee.BOS.CmdScheduler
 
         private StringComparer GetStringComparer()
         {
-            switch (this.StrCper)
+            switch (this.comparison)
             {
                 case StringComparison.CurrentCulture: return StringComparer.CurrentCulture;
                 case StringComparison.InvariantCulture: return StringComparer.InvariantCulture;

@@ -128,9 +128,9 @@ namespace Kingdee.BOS.CmdScheduler
         public void ReadXml(System.Xml.XmlReader reader)
         {
             XmlSerializer xs = new XmlSerializer(typeof(CommandTemplate));
-          bool isepty= reader.IsEmptyElement;
+          bool isempty= reader.IsEmptyElement;
           reader.Read();
-          if (isepty) return;
+          if (isempty) return;
             while (reader.NodeType != XmlNodeType.EndElement)
             {
                 var ct = (CommandTemplate)xs.Deserialize(reader);

@@ -46,20 +46,20 @@ namespace Kingdee.BOS.CmdScheduler
         /// <returns>任务流程</returns>
         public static TaskFlow Build(TaskFlowConfig config)
         {
-            TaskFlow taskFow = CreateTaskflow(config);
-            taskFow.loger = new Log(new FileLogWriter(LogFileFactory.Create(taskFow.TaskFlowName), Encoding.UTF8, true));
-            return taskFow;
+            TaskFlow taskFlow = CreateTaskflow(config);
+            taskFlow.loger = new Log(new FileLogWriter(LogFileFactory.Create(taskFlow.TaskFlowName), Encoding.UTF8, true));
+            return taskFlow;
         }
 
         private static TaskFlow CreateTaskflow(TaskFlowConfig config)
         {
-            TaskFlow taskFow = new TaskFlow();
-            taskFow.TaskFlowName = config.Name;
+            TaskFlow taskFlow = new TaskFlow();
+            taskFlow.TaskFlowName = config.Name;
             foreach (BaseCommandConfig cmdConf in config.Commands)
             {
-                taskFow.AddTaskByConfig(cmdConf);
+                taskFlow.AddTaskByConfig(cmdConf);
             }
-            return taskFow;
+            return taskFlow;
         }
 
         public void AddTaskByConfig(BaseCommandConfig config)
