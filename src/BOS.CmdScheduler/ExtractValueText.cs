@@ -59,8 +59,7 @@ namespace Kingdee.BOS.CmdScheduler
                 endPos = outputstring.IndexOf(EndString, sPos >= 0 ? sPos + StartString.Length : 0);
             if (sPos == -2 && endPos == -2)   //直接返回内容
             {
-                extractText = outputstring;
-                extractValue = extractText;
+                extractValue = outputstring;
                 return true;
             }
             else

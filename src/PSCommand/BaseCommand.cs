@@ -63,7 +63,6 @@ namespace Kingdee.BOS.CmdScheduler
                 WriteErrorLog("产生异常！", e);
                 if (ContinuedWhenError)
                 {
-                    retval = true;
                     return true;
                 }
             }
